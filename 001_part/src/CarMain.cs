@@ -363,6 +363,7 @@ public class CarMain : MonoBehaviour{
 			Cars[0].GetComponent<Rigidbody>().velocity = Vector3.zero;
 		}
 	
+		m_CarTelemetry = GetComponent<CarTelemetry>();
 		MainCameraCopy = MainCamera;
 		m_currentCar = startupCar;
 		// A startupCar past the end selects the last car.
@@ -497,6 +498,8 @@ public class CarMain : MonoBehaviour{
 		}
 
 		MogaConnected = 0;
+		mogaManagerObject = GameObject.Find("_MogaManager");
+		if(mogaManagerObject != null) InputX = mogaManagerObject.GetComponent<Moga_Input>();
 
 		StartCoroutine("SetupJoysticks");
 
