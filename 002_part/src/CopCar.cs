@@ -135,6 +135,7 @@ public class CopCar : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 	
+		Cars.Add(this);
 		BustedCounter=0;
 		OnRoofCounter=0;
 		
@@ -200,6 +201,11 @@ public class CopCar : MonoBehaviour {
 		
 		EventText=string.Empty;
 		
+	}
+	
+	
+	void OnDestroy () {
+		Cars.Remove(this);
 	}
 	
 	
