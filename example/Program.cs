@@ -86,7 +86,8 @@ public static class Program
 			+ " steer " + car.steerInput.ToString("0.00") + " motor " + car.motorInput.ToString("0.00") + " brake " + car.brakeInput.ToString("0.00")
 			+ " handbrake " + car.handbrakeInput.ToString("0.00") + " gearInput " + car.gearInput + " gear " + car.getGear()
 			+ " abs " + settings.abs + " tc " + settings.tc + " esp " + settings.esp + " axle " + settings.tractionAxle + " suspension " + settings.stabilizerMode
-			+ " externalInput " + settings.externalInput + " cannon " + car.RotX.ToString("0") + "/" + car.RotY.ToString("0"));
+			+ " externalInput " + settings.externalInput + " cannon " + car.RotX.ToString("0") + "/" + car.RotY.ToString("0")
+			+ " damage " + car.GetComponent<CarDamage>().damage.ToString("0") + " siren " + (car.GetComponent<CopCar>() && car.GetComponent<CopCar>().Sirene.activeSelf));
 		MissionControl mission = GameObject.Find("_Main").GetComponent<MissionControl>();
 		Console.WriteLine("== mission status " + mission.MissionStatus + " menu " + mission.MenuIndex + " wanted " + CopCar.WantedLevel + " trigger count " + CarMain.IsInTrigger);
 		CameraControl view = GameObject.Find("_MainCamera").GetComponent<CameraControl>();
