@@ -52,10 +52,14 @@ public static class Program
 			case "trigger": Host.Contact(target, GameObject.Find(a[2]), Vector3.zero, true); break;
 			case "frames": Host.Frames(int.Parse(a[1])); break;
 			case "show": Show(); break;
+			case "cubic": Console.WriteLine(new Cubic(F(a[1]), F(a[2]), F(a[3]), F(a[4])).eval(F(a[5]))); break;
+			case "finalize": Finalize(int.Parse(a[1])); break;
+			case "flatten": Flatten(F(a[1])); break;
 			default:
 				Console.WriteLine("commands: pref KEY VALUE | level N | press/hold/release KEY | axis NAME V | tilt X | touch WIDGET [DX DY] | untouch");
 				Console.WriteLine("  platform android|desktop | moga connect|disconnect|press|hold|release BUTTON|axis NAME V");
 				Console.WriteLine("  place OBJ X Y Z [YAW [ROLL]] | push OBJ VX VY VZ | contact A B [SPEED] | trigger A B | frames N | show | quit");
+				Console.WriteLine("  cubic A B C D U | finalize MATERIAL | flatten HEIGHT");
 				break;
 		}
 	}
@@ -69,6 +73,31 @@ public static class Program
 		if (a[1] == "press") Moga_Input.Press(key);
 		else if (a[1] == "hold") Moga_Input.Hold(key);
 		else Moga_Input.Release(key);
+	}
+
+	// One road triangle of a material baked into its own mesh object under _Scene.
+	static void Finalize(int material)
+	{
+		MaterialBufferx buffer = new MaterialBufferx(material, 1, 0, "Materials/1014) Road");
+		buffer.vectorlist.AddRange(new[] { new Vector3(0, 0, 0), new Vector3(0, 0, 10), new Vector3(10, 0, 10) });
+		buffer.uvlist.AddRange(new[] { new Vector2(0, 0), new Vector2(0, 1), new Vector2(1, 1) });
+		GameObject scene = GameObject.Find("_Scene");
+		buffer.Finalize(scene, Vector3.zero);
+		GameObject built = scene.transform.GetChild(scene.transform.childCount - 1).gameObject;
+		Console.WriteLine(built.name + ": " + string.Join(", ", built.GetComponentsInChildren<Component>().Select(c => c.GetType().Name)));
+	}
+
+	// A road triangle at the given height over a 32 m terrain of height 0.5 (of 600 m): the rows of the heightmap.
+	static void Flatten(float height)
+	{
+		Terrain terrain = new GameObject("Terrain").AddComponent<Terrain>();
+		float[,] heights = new float[33, 33];
+		for (int z = 0; z < 33; z++) for (int x = 0; x < 33; x++) heights[z, x] = 0.5f;
+		new PolySimple(0, Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero, Vector2.zero, Vector2.zero, Vector2.zero, Vector2.zero, 0, 0, 0, 0, 0)
+			.Flatten(new Vector3(2, height, 2), new Vector3(12, height, 2), new Vector3(2, height, 12), terrain, heights);
+		UnityEngine.Object.Destroy(terrain.gameObject);
+		for (int z = 14; z >= 0; z--)
+			Console.WriteLine(string.Join(" ", Enumerable.Range(0, 15).Select(x => heights[z, x].ToString("0.00"))));
 	}
 
 	static void Show()
