@@ -52,6 +52,10 @@ public static class Program
 			case "trigger": Host.Contact(target, GameObject.Find(a[2]), Vector3.zero, true); break;
 			case "frames": Host.Frames(int.Parse(a[1])); break;
 			case "show": Show(); break;
+			case "enemy": target.GetComponent<CopCar>().EnemyMode = int.Parse(a[2]); break;
+			case "damage": CopCar.AddDamage(a[1], F(a[2])); break;
+			case "wanted": CopCar.SetWantedLevel(int.Parse(a[1])); break;
+			case "terminate": CopCar.Terminate(); break;
 			case "cubic": Console.WriteLine(new Cubic(F(a[1]), F(a[2]), F(a[3]), F(a[4])).eval(F(a[5]))); break;
 			case "finalize": Finalize(int.Parse(a[1])); break;
 			case "flatten": Flatten(F(a[1])); break;
@@ -59,7 +63,7 @@ public static class Program
 				Console.WriteLine("commands: pref KEY VALUE | level N | press/hold/release KEY | axis NAME V | tilt X | touch WIDGET [DX DY] | untouch");
 				Console.WriteLine("  platform android|desktop | moga connect|disconnect|press|hold|release BUTTON|axis NAME V");
 				Console.WriteLine("  place OBJ X Y Z [YAW [ROLL]] | push OBJ VX VY VZ | contact A B [SPEED] | trigger A B | frames N | show | quit");
-				Console.WriteLine("  cubic A B C D U | finalize MATERIAL | flatten HEIGHT");
+				Console.WriteLine("  enemy COP MODE | damage COP VALUE | wanted N | terminate | cubic A B C D U | finalize MATERIAL | flatten HEIGHT");
 				break;
 		}
 	}
@@ -123,8 +127,9 @@ public static class Program
 		Console.WriteLine("== camera view " + view.m_currCamera + " fire view " + view.m_currFireCamera + " map " + view.MapView.activeSelf + " mirrors " + view.MirrorView.activeSelf
 			+ " far clip " + view.camera.farClipPlane.ToString("0") + " fog " + RenderSettings.fog + " time scale " + Time.timeScale + " at " + view.transform.position);
 		foreach (CopCar cop in CopCar.Cars.Where(c => c.IsPlayer == 0))
-			Console.WriteLine("== cop " + cop.name + " mode " + cop.Mode + " health " + cop.Health.ToString("0") + " at " + cop.transform.position);
+			Console.WriteLine("== cop " + cop.name + " mode " + cop.Mode + " enemy " + cop.EnemyMode + " siren " + cop.Sirene.activeSelf + " health " + cop.Health.ToString("0") + " at " + cop.transform.position);
 		WorldGenerator world = GameObject.Find("_Scene").GetComponent<WorldGenerator>();
-		Console.WriteLine("== world cells built " + world.Status.Cast<int>().Count(s => s == 1) + ", objects under _Scene " + world.transform.childCount);
+		Console.WriteLine("== world cells built " + world.Status.Cast<int>().Count(s => s == 1) + ", objects under _Scene " + world.transform.childCount
+			+ ", water balls " + Host.Objects.Count(g => g.name == "WaterBall(Clone)"));
 	}
 }
