@@ -16,7 +16,7 @@ public class CarControl : MonoBehaviour {
 	public int gearInput = 0;
 	public int gearDir = 1;
 	
-	// When set the car reads the desktop axes itself; CarMain clears it and sends the input.
+	// CarMain clears it on every car: the cars then take the input that CarMain sends.
 	public bool readUserInput = false;
 	
 	public int fireGun = 0;
@@ -38,15 +38,6 @@ public class CarControl : MonoBehaviour {
 	
 	public virtual string getGear(){
 		return m_gear > 0 ? m_gear.ToString() : (m_gear < 0 ? "R" : "N");
-	}
-	
-	public virtual void Update(){
-		if(readUserInput) {
-			steerInput = Mathf.Clamp(Input.GetAxis("Horizontal"), -1, 1);
-			motorInput = Mathf.Clamp01(Input.GetAxis("Vertical"));
-			brakeInput = Mathf.Clamp01(-Input.GetAxis("Vertical"));
-			handbrakeInput = Mathf.Clamp01(Input.GetAxis("Jump"));
-		}
 	}
 	
 	public virtual void FixedUpdate(){

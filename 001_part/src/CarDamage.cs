@@ -6,15 +6,13 @@ using UnityEngine;
 [System.Serializable]
 public class CarDamage : MonoBehaviour {
 	
+	// The sum of the impact speeds (m/s) taken.
 	public float damage = 0.0f;
-	// Impacts slower than this (m/s) do no damage.
-	public float minImpactSpeed = 2.0f;
 	
 	// Collision messages reach disabled components too, so the check is made here.
 	public virtual void OnCollisionEnter(Collision collision){
 		if(!enabled) return;
-		float impact = collision.relativeVelocity.magnitude;
-		if(impact > minImpactSpeed) damage += impact - minImpactSpeed;
+		damage += collision.relativeVelocity.magnitude;
 	}
 	
 	public virtual void DoBounce(){

@@ -14,12 +14,8 @@ public class CarSettings : MonoBehaviour {
 	public bool externalInput = false;
 	public bool bypassABS = false;
 	
-	// 0 rear, 1 front, 2 all wheels; CarMain steps it and it wraps here.
+	// The driven axle; CarMain steps it.
 	public int tractionAxle = 0;
 	// 0 auto, 1 offroad, 2 comfort, 3 sport, 4 off.
 	public int stabilizerMode = 0;
-	
-	public virtual void Update(){
-		if(tractionAxle > 2) tractionAxle = 0;
-	}
 }

@@ -280,7 +280,7 @@ public class CarMainTests
 		Assert.True(Play.Car.transform.up.y > 0.999f);
 
 		Host.Contact(Play.Car.gameObject, GameObject.Find("Cop1"), new Vector3(0, 0, 12));
-		Assert.Equal(10f, Play.Car.GetComponent<CarDamage>().damage);
+		Assert.Equal(12f, Play.Car.GetComponent<CarDamage>().damage);
 		Input.Hold(KeyCode.LeftShift);
 		Play.Press(KeyCode.R);
 		Assert.Equal(0f, Play.Car.GetComponent<CarDamage>().damage);
