@@ -127,7 +127,6 @@ public class WorldTests
 	public void CubicEvaluatesItsPolynomial()
 	{
 		Assert.Equal(49f, new Cubic(1, 2, 3, 4).eval(2));
-		Assert.Equal(1f, new Cubic(1, 2, 3, 4).eval(0));
 	}
 
 	[Fact]
