@@ -178,7 +178,7 @@ public static class Scenes
 	{
 		Rect r = GameObject.Find(name).guiTexture.GetScreenRect();
 		List<Touch> touches = new List<Touch>(Input.touches);
-		touches.Add(new Touch { fingerId = touches.Count, position = new Vector2(r.center.x + dx * r.width * 0.5f, r.center.y + dy * r.height * 0.5f) });
+		touches.Add(new Touch { position = new Vector2(r.center.x + dx * r.width * 0.5f, r.center.y + dy * r.height * 0.5f) });
 		Input.touches = touches.ToArray();
 	}
 }

@@ -17,12 +17,9 @@ namespace UnityEngine
 		JoystickButton12, JoystickButton13, JoystickButton14, JoystickButton15
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position;
-		public TouchPhase phase;
 	}
 
 	// Keys, axes, tilt and touches as the host sets them. Press: down and held on the next frame
@@ -35,7 +32,6 @@ namespace UnityEngine
 		static Dictionary<string, float> axes = new Dictionary<string, float>();
 		public static Vector3 acceleration;
 		public static Touch[] touches = new Touch[0];
-		public static int touchCount { get { return touches.Length; } }
 
 		public static bool GetKey(KeyCode k) { return held.Contains(k) || (tapFrame.TryGetValue(k, out int f) && f == Time.frameCount); }
 		public static bool GetKeyDown(KeyCode k) { return downFrame.TryGetValue(k, out int f) && f == Time.frameCount; }
@@ -60,7 +56,6 @@ namespace UnityEngine
 		public Vector3 angularVelocity;
 		public Vector3 centerOfMass;
 		public float mass = 1;
-		public bool isKinematic;
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
 			if (mode == ForceMode.Force) force = force * (Time.deltaTime / mass);
@@ -74,7 +69,6 @@ namespace UnityEngine
 	public class Collider : Component
 	{
 		public bool enabled = true;
-		public bool isTrigger;
 	}
 	public class BoxCollider : Collider { }
 	public class MeshCollider : Collider
@@ -83,13 +77,12 @@ namespace UnityEngine
 	}
 	public struct WheelFrictionCurve
 	{
-		public float extremumSlip, extremumValue, asymptoteSlip, asymptoteValue, stiffness;
+		public float extremumValue, asymptoteValue, stiffness;
 	}
 	public class WheelCollider : Collider
 	{
 		public float motorTorque, brakeTorque, steerAngle;
 		public WheelFrictionCurve sidewaysFriction = new WheelFrictionCurve { stiffness = 1 };
-		public WheelFrictionCurve forwardFriction = new WheelFrictionCurve { stiffness = 1 };
 	}
 	public class Collision
 	{
@@ -124,7 +117,6 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		public Shader shader;
-		public Texture mainTexture;
 	}
 	public class TextAsset : Object
 	{
@@ -177,7 +169,6 @@ namespace UnityEngine
 			Vector3 p = transform.position;
 			return new Rect(p.x * Screen.width + pixelInset.x, p.y * Screen.height + pixelInset.y, pixelInset.width, pixelInset.height);
 		}
-		public bool HitTest(Vector3 screenPosition) { return GetScreenRect().Contains(screenPosition); }
 	}
 
 	public class GUIStyleState { public Color textColor = Color.white; }

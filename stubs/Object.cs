@@ -180,7 +180,7 @@ namespace UnityEngine
 		{
 			Coroutine c = new Coroutine { routine = routine };
 			coroutines.Add(c);
-			Host.Step(c);
+			Host.Step(this, c);
 			return c;
 		}
 	}
