@@ -66,7 +66,7 @@ public class Joystick : MonoBehaviour {
 		if(!gameObject.activeInHierarchy || !guiTexture.enabled) return false;
 		Rect r = guiTexture.GetScreenRect();
 		foreach(Touch touch in Input.touches) {
-			if(guiTexture.HitTest(touch.position)) {
+			if(r.Contains(touch.position)) {
 				offset = new Vector2(Mathf.Clamp((touch.position.x - r.center.x) / (r.width * 0.5f), -1, 1), Mathf.Clamp((touch.position.y - r.center.y) / (r.height * 0.5f), -1, 1));
 				return true;
 			}

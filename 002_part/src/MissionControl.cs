@@ -18,6 +18,7 @@ public class MissionControl : MonoBehaviour {
 	string Message=string.Empty;
 	float MessageTime=0.0f;
 	GameObject MainCameraObject;
+	GameObject WantedWidget;
 	
 	void Awake () {
 		// A level starts with nobody wanted; a police player's CopCar.Start then sets -1.
@@ -67,9 +68,10 @@ public class MissionControl : MonoBehaviour {
 		if (MainCameraObject!=null)
 			MainCameraObjectEulerY=MainCameraObject.transform.eulerAngles.y;
 		
-		GameObject wanted=GameObject.Find("_Wanted");
-		if (wanted!=null)
-			wanted.guiTexture.enabled = CopCar.WantedLevel>0;
+		if (WantedWidget==null)
+			WantedWidget=GameObject.Find("_Wanted");
+		if (WantedWidget!=null)
+			WantedWidget.guiTexture.enabled = CopCar.WantedLevel>0;
 		
 		if (MessageTime>0)
 			MessageTime-=Time.deltaTime;
