@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // Jobs 1-11: the level controller CarMain, then the rules they rest on.
-public class CarMainTests
+public class CarMainTests : Played
 {
 	static Transform[] BackLights() { return Play.Car.GetComponentsInChildren<Transform>().Where(t => t.name == "LightBack").ToArray(); }
 

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // Jobs 12-16: the player and police cars of CopCar, then the rules they rest on.
-public class CopCarTests
+public class CopCarTests : Played
 {
 	static CopCar Player { get { return Play.Car.GetComponent<CopCar>(); } }
 

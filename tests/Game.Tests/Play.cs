@@ -53,3 +53,9 @@ static class Play
 	// Past the first second, while the spawned car is held.
 	public static void PastStartup() { Host.Frames(65); }
 }
+
+// The engine only logs a script's exception and goes on: a test fails on it all the same.
+public abstract class Played : System.IDisposable
+{
+	public void Dispose() { Assert.DoesNotContain(Debug.Lines, l => l.StartsWith("Error: ")); }
+}

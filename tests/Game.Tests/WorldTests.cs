@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // Jobs 17-21: world streaming, its buffers and geometry, and the carried box.
-public class WorldTests
+public class WorldTests : Played
 {
 	static WorldGenerator World { get { return Play.Find<WorldGenerator>("_Scene"); } }
 
