@@ -34,9 +34,9 @@ public static class Program
 		{
 			case "pref": if (a[2].Contains('.')) PlayerPrefs.SetFloat(a[1], F(a[2])); else PlayerPrefs.SetInt(a[1], int.Parse(a[2])); break;
 			case "level": Host.LoadLevel(int.Parse(a[1])); break;
-			case "press": Input.Press(Enum.Parse<KeyCode>(a[1])); break;
-			case "hold": Input.Hold(Enum.Parse<KeyCode>(a[1])); break;
-			case "release": Input.Release(Enum.Parse<KeyCode>(a[1])); break;
+			case "press": Input.Press(Key(a[1])); break;
+			case "hold": Input.Hold(Key(a[1])); break;
+			case "release": Input.Release(Key(a[1])); break;
 			case "axis": Input.SetAxis(a[1], F(a[2])); break;
 			case "tilt": Input.acceleration = new Vector3(F(a[1]), 0, 0); break;
 			case "touch": Scenes.Touch(a[1], a.Length > 3 ? F(a[2]) : 0, a.Length > 3 ? F(a[3]) : 0); break;
@@ -53,6 +53,7 @@ public static class Program
 			case "frames": Host.Frames(int.Parse(a[1])); break;
 			case "show": Show(); break;
 			case "enemy": target.GetComponent<CopCar>().EnemyMode = int.Parse(a[2]); break;
+			case "mode": target.GetComponent<CopCar>().Mode = int.Parse(a[2]); break;
 			case "damage": CopCar.AddDamage(a[1], F(a[2])); break;
 			case "wanted": CopCar.SetWantedLevel(int.Parse(a[1])); break;
 			case "terminate": CopCar.Terminate(); break;
@@ -63,9 +64,16 @@ public static class Program
 				Console.WriteLine("commands: pref KEY VALUE | level N | press/hold/release KEY | axis NAME V | tilt X | touch WIDGET [DX DY] | untouch");
 				Console.WriteLine("  platform android|desktop | moga connect|disconnect|press|hold|release BUTTON|axis NAME V");
 				Console.WriteLine("  place OBJ X Y Z [YAW [ROLL]] | push OBJ VX VY VZ | contact A B [SPEED] | trigger A B | frames N | show | quit");
-				Console.WriteLine("  enemy COP MODE | damage COP VALUE | wanted N | terminate | cubic A B C D U | finalize MATERIAL | flatten HEIGHT");
+				Console.WriteLine("  enemy COP MODE | mode COP N | damage COP VALUE | wanted N | terminate | cubic A B C D U | finalize MATERIAL | flatten HEIGHT");
 				break;
 		}
+	}
+
+	// Keys take the engine's names only (Alpha1, not 1, which Enum.Parse would read as the key with that index).
+	static KeyCode Key(string name)
+	{
+		if (!Enum.GetNames<KeyCode>().Contains(name)) throw new ArgumentException("no key named " + name + " (keys take the engine's names: Alpha1, Return, LeftShift...)");
+		return Enum.Parse<KeyCode>(name);
 	}
 
 	static void Moga(string[] a)
@@ -86,9 +94,14 @@ public static class Program
 		buffer.vectorlist.AddRange(new[] { new Vector3(0, 0, 0), new Vector3(0, 0, 10), new Vector3(10, 0, 10) });
 		buffer.uvlist.AddRange(new[] { new Vector2(0, 0), new Vector2(0, 1), new Vector2(1, 1) });
 		GameObject scene = GameObject.Find("_Scene");
+		int before = scene.transform.childCount;
 		buffer.Finalize(scene, Vector3.zero);
-		GameObject built = scene.transform.GetChild(scene.transform.childCount - 1).gameObject;
-		Console.WriteLine(built.name + ": " + string.Join(", ", built.GetComponentsInChildren<Component>().Select(c => c.GetType().Name)));
+		if (scene.transform.childCount == before) Console.WriteLine("nothing built for material " + material);
+		for (int i = before; i < scene.transform.childCount; i++)
+		{
+			GameObject built = scene.transform.GetChild(i).gameObject;
+			Console.WriteLine(built.name + ": " + string.Join(", ", built.GetComponentsInChildren<Component>().Select(c => c.GetType().Name)));
+		}
 	}
 
 	// A road triangle at the given height over a 32 m terrain of height 0.5 (of 600 m): the rows of the heightmap.
@@ -121,13 +134,14 @@ public static class Program
 			+ " abs " + settings.abs + " tc " + settings.tc + " esp " + settings.esp + " axle " + settings.tractionAxle + " suspension " + settings.stabilizerMode
 			+ " externalInput " + settings.externalInput + " cannon " + car.RotX.ToString("0") + "/" + car.RotY.ToString("0")
 			+ " damage " + car.GetComponent<CarDamage>().damage.ToString("0") + " siren " + (car.GetComponent<CopCar>() && car.GetComponent<CopCar>().Sirene.activeSelf));
-		MissionControl mission = GameObject.Find("_Main").GetComponent<MissionControl>();
+		MissionControl mission = Host.Objects.Select(g => g.GetComponent<MissionControl>()).First(m => m);
 		Console.WriteLine("== mission status " + mission.MissionStatus + " menu " + mission.MenuIndex + " wanted " + CopCar.WantedLevel + " trigger count " + CarMain.IsInTrigger);
 		CameraControl view = GameObject.Find("_MainCamera").GetComponent<CameraControl>();
 		Console.WriteLine("== camera view " + view.m_currCamera + " fire view " + view.m_currFireCamera + " map " + view.MapView.activeSelf + " mirrors " + view.MirrorView.activeSelf
 			+ " far clip " + view.camera.farClipPlane.ToString("0") + " fog " + RenderSettings.fog + " time scale " + Time.timeScale + " at " + view.transform.position);
 		foreach (CopCar cop in CopCar.Cars.Where(c => c.IsPlayer == 0))
-			Console.WriteLine("== cop " + cop.name + " mode " + cop.Mode + " enemy " + cop.EnemyMode + " siren " + cop.Sirene.activeSelf + " health " + cop.Health.ToString("0") + " at " + cop.transform.position);
+			Console.WriteLine("== cop " + cop.name + " mode " + cop.Mode + " enemy " + cop.EnemyMode + " siren " + cop.Sirene.activeSelf + " health " + cop.Health.ToString("0") + " at " + cop.transform.position
+				+ " FL motor " + cop.FL.motorTorque.ToString("0") + " brake " + cop.FL.brakeTorque.ToString("0") + " steer " + cop.FL.steerAngle.ToString("0"));
 		WorldGenerator world = GameObject.Find("_Scene").GetComponent<WorldGenerator>();
 		Console.WriteLine("== world cells built " + world.Status.Cast<int>().Count(s => s == 1) + ", objects under _Scene " + world.transform.childCount
 			+ ", water balls " + Host.Objects.Count(g => g.name == "WaterBall(Clone)"));

@@ -165,6 +165,10 @@ public class CopCarTests : Played
 		Host.Frames(5);
 		Assert.Equal(-40f, cop.FL.steerAngle);
 		Assert.Equal(550f, cop.FL.sidewaysFriction.extremumValue);
+		Assert.Equal(0f, cop.FL.motorTorque);
+		Input.Hold(KeyCode.UpArrow);
+		Host.Frame();
+		Assert.Equal(400f, cop.FL.motorTorque);
 
 		cop.EnemyMode = 2;
 		Host.Frame();
