@@ -22,30 +22,41 @@ namespace UnityEngine
 		public Vector2 position;
 	}
 
-	// Keys, axes, tilt and touches as the host sets them. Press: down and held on the next frame
-	// only; Hold: held until Release.
+	// Keys and axes as the host sets them, for the keyboard and for the Moga controller. Press: down
+	// and held on the next frame only; Hold: held until Release.
+	internal class Keys
+	{
+		HashSet<KeyCode> held = new HashSet<KeyCode>();
+		Dictionary<KeyCode, int> downFrame = new Dictionary<KeyCode, int>();
+		Dictionary<string, float> axes = new Dictionary<string, float>();
+
+		public bool GetKey(KeyCode k) { return held.Contains(k) || GetKeyDown(k); }
+		public bool GetKeyDown(KeyCode k) { return downFrame.TryGetValue(k, out int f) && f == Time.frameCount; }
+		public float GetAxis(string name) { return axes.TryGetValue(name, out float v) ? v : 0; }
+
+		public void Press(KeyCode k) { downFrame[k] = Time.frameCount + 1; }
+		public void Hold(KeyCode k) { if (held.Add(k)) downFrame[k] = Time.frameCount + 1; }
+		public void Release(KeyCode k) { held.Remove(k); }
+		public void SetAxis(string name, float value) { axes[name] = value; }
+		public void Reset() { held.Clear(); downFrame.Clear(); axes.Clear(); }
+	}
+
+	// The keyboard's keys and axes, the tilt and the touches as the host sets them.
 	public static class Input
 	{
-		static HashSet<KeyCode> held = new HashSet<KeyCode>();
-		static Dictionary<KeyCode, int> downFrame = new Dictionary<KeyCode, int>();
-		static Dictionary<KeyCode, int> tapFrame = new Dictionary<KeyCode, int>();
-		static Dictionary<string, float> axes = new Dictionary<string, float>();
+		static Keys keys = new Keys();
 		public static Vector3 acceleration;
 		public static Touch[] touches = new Touch[0];
 
-		public static bool GetKey(KeyCode k) { return held.Contains(k) || (tapFrame.TryGetValue(k, out int f) && f == Time.frameCount); }
-		public static bool GetKeyDown(KeyCode k) { return downFrame.TryGetValue(k, out int f) && f == Time.frameCount; }
-		public static float GetAxis(string name) { return axes.TryGetValue(name, out float v) ? v : 0; }
+		public static bool GetKey(KeyCode k) { return keys.GetKey(k); }
+		public static bool GetKeyDown(KeyCode k) { return keys.GetKeyDown(k); }
+		public static float GetAxis(string name) { return keys.GetAxis(name); }
 
-		public static void Press(KeyCode k) { downFrame[k] = tapFrame[k] = Time.frameCount + 1; }
-		public static void Hold(KeyCode k) { if (held.Add(k)) downFrame[k] = Time.frameCount + 1; }
-		public static void Release(KeyCode k) { held.Remove(k); }
-		public static void SetAxis(string name, float value) { axes[name] = value; }
-		public static void Reset()
-		{
-			held.Clear(); downFrame.Clear(); tapFrame.Clear(); axes.Clear();
-			touches = new Touch[0]; acceleration = Vector3.zero;
-		}
+		public static void Press(KeyCode k) { keys.Press(k); }
+		public static void Hold(KeyCode k) { keys.Hold(k); }
+		public static void Release(KeyCode k) { keys.Release(k); }
+		public static void SetAxis(string name, float value) { keys.SetAxis(name, value); }
+		public static void Reset() { keys.Reset(); touches = new Touch[0]; acceleration = Vector3.zero; }
 	}
 
 	public enum ForceMode { Force, Impulse, VelocityChange, Acceleration }

@@ -1,6 +1,5 @@
 // Stand-in of the Moga controller SDK (a device, not the maker's code): the manager and the input
 // component that CarMain reads, answering from a controller state that the host sets.
-using System.Collections.Generic;
 using UnityEngine;
 
 public class Moga_ControllerManager : MonoBehaviour
@@ -18,20 +17,18 @@ public class Moga_ControllerManager : MonoBehaviour
 	public bool isControllerConnected() { return Connected; }
 }
 
-// Buttons: Press (down and held on the next frame), Hold, Release; sticks: SetAxis.
+// Buttons and sticks, set by the host as the keyboard's are (see Input).
 public class Moga_Input : MonoBehaviour
 {
-	static HashSet<KeyCode> held = new HashSet<KeyCode>();
-	static Dictionary<KeyCode, int> downFrame = new Dictionary<KeyCode, int>();
-	static Dictionary<string, float> axes = new Dictionary<string, float>();
+	static Keys keys = new Keys();
 
-	public static bool GetKey(KeyCode k) { return held.Contains(k) || GetKeyDown(k); }
-	public static bool GetKeyDown(KeyCode k) { return downFrame.TryGetValue(k, out int f) && f == Time.frameCount; }
-	public static float GetAxis(string name) { return axes.TryGetValue(name, out float v) ? v : 0; }
+	public static bool GetKey(KeyCode k) { return keys.GetKey(k); }
+	public static bool GetKeyDown(KeyCode k) { return keys.GetKeyDown(k); }
+	public static float GetAxis(string name) { return keys.GetAxis(name); }
 
-	public static void Press(KeyCode k) { downFrame[k] = Time.frameCount + 1; }
-	public static void Hold(KeyCode k) { if (held.Add(k)) downFrame[k] = Time.frameCount + 1; }
-	public static void Release(KeyCode k) { held.Remove(k); }
-	public static void SetAxis(string name, float value) { axes[name] = value; }
-	public static void Reset() { held.Clear(); downFrame.Clear(); axes.Clear(); Moga_ControllerManager.Connected = false; }
+	public static void Press(KeyCode k) { keys.Press(k); }
+	public static void Hold(KeyCode k) { keys.Hold(k); }
+	public static void Release(KeyCode k) { keys.Release(k); }
+	public static void SetAxis(string name, float value) { keys.SetAxis(name, value); }
+	public static void Reset() { keys.Reset(); Moga_ControllerManager.Connected = false; }
 }
