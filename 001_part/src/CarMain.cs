@@ -352,15 +352,18 @@ public class CarMain : MonoBehaviour{
 			
 			Debug.Log("Start pos: " + spawnPosition);
 				
-			spawnedCar = Instantiate(Resources.Load("Prefabs/" + vehicleToSpawn), startLocation.transform.position, startLocation.transform.rotation) as GameObject; 
-			// Every spawned vehicle gets this same name, whichever prefab was loaded.
-			spawnedCar.name = "BusHybrid";
-			// The spawned car replaces the Inspector list, leaving one car, so SwitchCar returns
-			// without switching.
-			Cars = new CarControl[1];
-			Cars[0] = (CarControl)spawnedCar.GetComponent(typeof(CarControl)) as CarControl;
-			Cars[0].enabled = true;
-			Cars[0].GetComponent<Rigidbody>().velocity = Vector3.zero;
+			// Vehicle 0 names no prefab: the Inspector list of cars stays.
+			if(vehicleToSpawn != "") {
+				spawnedCar = Instantiate(Resources.Load("Prefabs/" + vehicleToSpawn), startLocation.transform.position, startLocation.transform.rotation) as GameObject; 
+				// Every spawned vehicle gets this same name, whichever prefab was loaded.
+				spawnedCar.name = "BusHybrid";
+				// The spawned car replaces the Inspector list, leaving one car, so SwitchCar returns
+				// without switching.
+				Cars = new CarControl[1];
+				Cars[0] = (CarControl)spawnedCar.GetComponent(typeof(CarControl)) as CarControl;
+				Cars[0].enabled = true;
+				Cars[0].GetComponent<Rigidbody>().velocity = Vector3.zero;
+			}
 		}
 	
 		m_CarTelemetry = GetComponent<CarTelemetry>();

@@ -33,6 +33,14 @@ public class CarMainTests : Played
 		Assert.Same(other, Play.Car);
 		Assert.Equal(1f, Play.Main.Cars[0].brakeInput);
 		Assert.Same(Play.Main.Cars[0].GetComponent<CarCameras>().CameraLookAtPoint, Play.Camera.Target2);
+
+		// A start location whose vehicle number names no prefab (0) keeps the scene's cars.
+		Play.Load(1);
+		new GameObject("_StartLocation");
+		Play.Main.PreferedVehicle = 0;
+		Host.Frame();
+		Assert.Equal("FireTruck", Play.Car.name);
+		Assert.Null(GameObject.Find("BusHybrid"));
 	}
 
 	[Fact]
