@@ -128,6 +128,8 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		public Shader shader;
+		public Material() { }
+		public Material(Shader shader) { this.shader = shader; }
 	}
 	public class TextAsset : Object
 	{

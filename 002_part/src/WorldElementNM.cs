@@ -63,9 +63,11 @@ public class MaterialBufferx
 			filter.mesh=new Mesh();
 
 			// The loaded material is the shared asset, so changing its shader affects every object
-			// that uses it. A missing resource leaves Mat null.
+			// that uses it. A missing resource gets a plain material of its own.
 			if (Mat==null)
 				Mat=Resources.Load(MaterialName,typeof(Material)) as Material;
+			if (Mat==null)
+				Mat=new Material(Shader.Find("Mobile/Diffuse"));
 
 			// Mobile/Diffuse is the default. The checks below override it for particular indices,
 			// and the last match wins.
@@ -323,6 +325,8 @@ public class MaterialBuffery
 
 			if (Mat==null)
 				Mat=Resources.Load(MaterialName,typeof(Material)) as Material;
+			if (Mat==null)
+				Mat=new Material(Shader.Find("Mobile/Diffuse"));
 
 			SimpleShader = Shader.Find("Mobile/Diffuse");
 			Mat.shader=SimpleShader;

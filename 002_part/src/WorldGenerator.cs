@@ -577,7 +577,7 @@ public class WorldGenerator : MonoBehaviour
 						if(Status[X,Y] == 0)
 						{
 							ProcessTile(
-								Cells[X,Y], X, Y, 0, Scene, "none", 
+								Cells[X,Y], X, Y, GenerationMode, Scene, "none", 
 								new Vector3(CellSize * X, 0.0f, CellSize * Y), 						new Vector3(CellSize * X, 0.0f, CellSize * Y + CellSize),
 								new Vector3(CellSize * X + CellSize, 0.0f, CellSize*Y + CellSize),	new Vector3(CellSize * X + CellSize, 0.0f, CellSize*Y));
 									

@@ -35,6 +35,17 @@ public class WorldTests : Played
 	}
 
 	[Fact]
+	public void TheGenerationModeBendsTheBakedCells()
+	{
+		Play.Load();
+		World.GenerationMode = 1;
+		Host.Frame();
+		// mode 1 keeps x and lifts y by 5 sin(0.02 x)
+		Vector3[] road = GameObject.Find("WorldElementMat_14").GetComponent<MeshFilter>().sharedMesh.vertices;
+		Assert.All(road, v => Assert.Equal(5 * Mathf.Sin(v.x * 0.02f), v.y, 3));
+	}
+
+	[Fact]
 	public void CellsBeyondEightAreUnloadedAndFreedSlotsAreReused()
 	{
 		Play.Level();
@@ -74,6 +85,19 @@ public class WorldTests : Played
 		Assert.Same(mesh, g.GetComponent<MeshCollider>().sharedMesh);
 		Assert.Equal("Materials/1014) Road", g.renderer.material.name);
 		Assert.Empty(road.vectorlist);
+
+		// A material with no resource still gets its mesh, in both kinds of buffer.
+		MaterialBufferx plain = new MaterialBufferx(14, 1, 0, "Materials/None");
+		plain.vectorlist.AddRange(new[] { Vector3.zero, Vector3.forward, Vector3.right });
+		plain.uvlist.AddRange(new[] { Vector2.zero, Vector2.zero, Vector2.zero });
+		plain.Finalize(parent, Vector3.zero);
+		Assert.Equal(3, parent.transform.GetChild(1).GetComponent<MeshFilter>().sharedMesh.vertices.Length);
+		MaterialBuffery streamed = new MaterialBuffery(14, 1, 0, "Materials/None");
+		streamed.vectorlist.AddRange(new[] { Vector3.zero, Vector3.forward, Vector3.right });
+		streamed.uvlist.AddRange(new[] { Vector2.zero, Vector2.zero, Vector2.zero });
+		streamed.Finalize(parent, Vector3.zero, 0, 0);
+		streamed.Apply();
+		Assert.Equal(3, parent.transform.GetChild(2).GetComponent<MeshFilter>().sharedMesh.vertices.Length);
 	}
 
 	[Fact]
