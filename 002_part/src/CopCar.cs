@@ -156,7 +156,8 @@ public class CopCar : MonoBehaviour {
 		}
 		
 		
-		IsPlayerPolice=0;
+		if (IsPlayer==1)
+			IsPlayerPolice=0;
 		if (IsPolice==1)
 		{
 			// A police player can never be wanted. -1 also blocks SetWantedLevel.
@@ -273,14 +274,14 @@ public class CopCar : MonoBehaviour {
 	
 	/// <summary>
 	/// Brute-force search over all centre points, returning the index of the nearest one. It also
-	/// stores that distance in LastMinDistance, which the player code reads right after. Returns 0
-	/// when there is no road data, and -1 cannot occur while the list is non-empty.
+	/// stores that distance in LastMinDistance, which the player code reads right after. Returns -1
+	/// when there is no road data.
 	/// </summary>
 	int GetNearestTrackPoint(Vector3 point)
 	{			
 		
 		if (WorldRoadManager==null  ||  WorldRoadManager.SortedCenterFrom==null  ||  WorldRoadManager.SortedCenterFrom.Count==0)
-			return 0;
+			return -1;
 			
        int tp=-1;
        float mindist=100000f;
@@ -1352,13 +1353,13 @@ public class CopCar : MonoBehaviour {
 		
 	
 		
-		// CenR (0..1) loosens grip at speed and when steering. Example: speed 40 gives 0.5. With
-		// RealSteer 0, |0-15|/60 adds 0.25, so CenR is 0.75 and BaseFriction is 550-262.5=287.5.
+		// CenR (0..1) loosens grip at speed and when steering. Example: speed 40 gives 0.5. A steer
+		// of 30 degrees adds (30-15)/60 = 0.25, so CenR is 0.75 and BaseFriction is 550-262.5=287.5.
 		float	CenR = (VehicleSpeed-20.0f)/40.0f;
 		if (CenR<0.0f)
 			CenR=0.0f;
 		
-		float RealSteerA = Mathf.Abs(RealSteer-15.0f);
+		float RealSteerA = Mathf.Abs(RealSteer)-15.0f;
 		
 		float	SteerEffect = RealSteerA/60.0f;
 		if (SteerEffect<0.0f)

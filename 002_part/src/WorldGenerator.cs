@@ -611,11 +611,9 @@ public class WorldGenerator : MonoBehaviour
 					DestroyObject(ObjectsList[i].gameObject);
 				}
 
-				// Removal shifts later entries down one slot. At i == 0 the index is not
-				// decremented, so the entry that moves into slot 0 is skipped until the next
-				// frame.
+				// Removal shifts later entries down one slot, so the same index is checked again.
 				ObjectsList.RemoveAt(i);
-				if(i > 0) i--;
+				i--;
 				UpdateArguments++;														// we delete so update is requires
 			}
 		}
