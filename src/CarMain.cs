@@ -343,8 +343,7 @@ public class CarMain : MonoBehaviour{
 			
 				
 			Debug.Log("Start vehicle: " + vehicleToSpawn);
-			Vector3 spawnPosition = new Vector3(startLocation.transform.position.x, startLocation.transform.position.y, startLocation.transform.position.z);
-			Quaternion spawnRotation = startLocation.transform.rotation;
+			Vector3 spawnPosition = startLocation.transform.position;
 				
 			// Destroy takes effect at the end of the frame, so startLocation's transform can still
 			// be read by the Instantiate call below.
@@ -360,7 +359,7 @@ public class CarMain : MonoBehaviour{
 				// The spawned car replaces the Inspector list, leaving one car, so SwitchCar returns
 				// without switching.
 				Cars = new CarControl[1];
-				Cars[0] = (CarControl)spawnedCar.GetComponent(typeof(CarControl)) as CarControl;
+				Cars[0] = spawnedCar.GetComponent<CarControl>();
 				Cars[0].enabled = true;
 				Cars[0].GetComponent<Rigidbody>().velocity = Vector3.zero;
 			}
@@ -408,7 +407,6 @@ public class CarMain : MonoBehaviour{
 		if(FreeMode == true) {
 			GameObject fireObject = GameObject.Find("FireC");
 			if(fireObject != null) Destroy(fireObject);
-			fireObject = null;
 		}
 			
 		int LastMission = PlayerPrefs.GetInt("LastMission", 0);
@@ -475,10 +473,9 @@ public class CarMain : MonoBehaviour{
 			Debug.Log("Enable damage on cars");
 			Debug.Log("Cars num: " + Cars.Length.ToString());
 			
-			int c = 0;
-			for(c = 0; c < Cars.Length; c ++){
+			for(int c = 0; c < Cars.Length; c ++){
 				Debug.Log(" - Car: " + Cars[c].name);
-				if((CarDamage)Cars[c].GetComponent(typeof(CarDamage)) != null) {
+				if(Cars[c].GetComponent<CarDamage>() != null) {
 					Cars[c].GetComponent<CarDamage>().enabled = true;
 				}
 				Debug.Log("   Car OK");
@@ -486,9 +483,7 @@ public class CarMain : MonoBehaviour{
 		}
 		
 		if(!DoRenderSkidmarks) {
-			GameObject obj = null;
-			obj = GameObject.Find("Skidmarks");
-			DestroyImmediate(obj);
+			DestroyImmediate(GameObject.Find("Skidmarks"));
 			Debug.Log("Skidmarks destroyed");
 		}
 		
@@ -515,46 +510,44 @@ public class CarMain : MonoBehaviour{
 	}
 	
 	/// <summary>
-	/// Builds a touch widget from a GUITexture and a Joystick. The arguments are typed object but
-	/// must be a string name, an int mode, string texture paths and an int slot index, or the casts
-	/// throw. An empty texture path skips loading.
+	/// Builds a touch widget from a GUITexture and a Joystick. An empty texture path skips loading.
 	/// </summary>
-	public virtual GameObject AddInterface (object name, object mode, object textureback, object texturefront, object pos) {		
+	public virtual GameObject AddInterface (string name, int mode, string textureback, string texturefront, int pos) {		
 		Object textureBackTemp = null;
 		
-		if((string)textureback != "") textureBackTemp = Resources.Load((string)textureback);
+		if(textureback != "") textureBackTemp = Resources.Load(textureback);
 		
-		GameObject filledBar = new GameObject((string)name);
-		filledBar.AddComponent("GUITexture");
-		filledBar.AddComponent("Joystick");
+		GameObject widget = new GameObject(name);
+		widget.AddComponent("GUITexture");
+		widget.AddComponent("Joystick");
 		
 		// A zero scale makes the GUITexture draw at its pixelInset size only.
-		filledBar.transform.localScale = new Vector3(0, 0, 1);
+		widget.transform.localScale = new Vector3(0, 0, 1);
 		
-		if(textureBackTemp != null) filledBar.GetComponent<GUITexture>().texture = (Texture)textureBackTemp;
+		if(textureBackTemp != null) widget.GetComponent<GUITexture>().texture = (Texture)textureBackTemp;
 		
-		filledBar.GetComponent<GUITexture>().pixelInset = new Rect(0, 200, 101, 101);
+		widget.GetComponent<GUITexture>().pixelInset = new Rect(0, 200, 101, 101);
 
-		filledBar.GetComponent<GUITexture>().enabled = true;
+		widget.GetComponent<GUITexture>().enabled = true;
 		
-		filledBar.GetComponent<Joystick>().ControlMode = (int)mode;	
-		filledBar.GetComponent<Joystick>().touchPad = true;		
-		filledBar.GetComponent<Joystick>().enabled = true;
+		widget.GetComponent<Joystick>().ControlMode = mode;	
+		widget.GetComponent<Joystick>().touchPad = true;		
+		widget.GetComponent<Joystick>().enabled = true;
 		
 
 		Texture2D textureFrontTemp = null;
-		if((string)texturefront != ""){
-			textureFrontTemp = (Texture2D)Resources.Load((string)texturefront, typeof(Texture2D));
+		if(texturefront != ""){
+			textureFrontTemp = (Texture2D)Resources.Load(texturefront, typeof(Texture2D));
 			if(textureFrontTemp == null) Debug.Log("!!! TEXTURE NOT FOUND !!!");
 		}
 				
-		filledBar.GetComponent<Joystick>().texture = textureFrontTemp;
+		widget.GetComponent<Joystick>().texture = textureFrontTemp;
 				
-		filledBar.GetComponent<Joystick>().MaxWheelAngle = 180.0f;
-		filledBar.GetComponent<Joystick>().PosIndex = (int)pos;
-		filledBar.GetComponent<Joystick>().StartGame();
+		widget.GetComponent<Joystick>().MaxWheelAngle = 180.0f;
+		widget.GetComponent<Joystick>().PosIndex = pos;
+		widget.GetComponent<Joystick>().StartGame();
 		
-		return filledBar;
+		return widget;
 	}
 	
 	public virtual void SetupJoysticks() {
@@ -740,8 +733,6 @@ public class CarMain : MonoBehaviour{
 		// so the camera eases into height after spawning.
 		if(CameraObject != null && CameraObject.GetComponent<CamSmoothFollow>().heightDamping < 10f) CameraObject.GetComponent<CamSmoothFollow>().heightDamping = CameraObject.GetComponent<CamSmoothFollow>().heightDamping + 0.02f;
 		
-		GameObject wheelc = GameObject.Find("DriverFrontPivot");
-
 		// Every 200 frames the far clip distance is adapted. Below 20 fps it shrinks 10%, above 30
 		// fps it grows 10%, then it is clamped to 150..MaxVisibilityRange, so 500 becomes 450,
 		// then 405. Reaching the 150 floor also turns fog off.
@@ -938,7 +929,7 @@ public class CarMain : MonoBehaviour{
 		// Shift+R bounces the car's damage, while plain R reloads level 0 above.
 		if(Input.GetKeyDown(KeyCode.R)) {
 			if(shift) {
-				CarDamage c = (CarDamage)m_Car.GetComponent(typeof(CarDamage)) as CarDamage;
+				CarDamage c = m_Car.GetComponent<CarDamage>();
 				if(c) c.DoBounce();
 			}
 		}
@@ -1108,11 +1099,11 @@ public class CarMain : MonoBehaviour{
 	/// have a CarCameras component.
 	/// </summary>
 	public virtual void  DisableCar ( CarControl Car  ){         
-		CarCameras cameras = (CarCameras)Car.GetComponent(typeof(CarCameras)) as CarCameras;
-		cameras.showFixedCams = false;;
+		CarCameras cameras = Car.GetComponent<CarCameras>();
+		cameras.showFixedCams = false;
 		Car.motorInput = 0;
 		Car.brakeInput = 1;
-		CarSettings settings = (CarSettings)Car.GetComponent(typeof(CarSettings)) as CarSettings;
+		CarSettings settings = Car.GetComponent<CarSettings>();
 		if(settings) settings.bypassABS = true;
 		Car.readUserInput = false;
 
@@ -1128,9 +1119,9 @@ public class CarMain : MonoBehaviour{
 		}
 
 		m_Car = Car;
-		m_CarSettings = (CarSettings)m_Car.GetComponent(typeof(CarSettings)) as CarSettings;
-		m_CarCameras = (CarCameras)m_Car.GetComponent(typeof(CarCameras)) as CarCameras;
-		m_CarSound = (CarSound)m_Car.GetComponent(typeof(CarSound)) as CarSound;
+		m_CarSettings = m_Car.GetComponent<CarSettings>();
+		m_CarCameras = m_Car.GetComponent<CarCameras>();
+		m_CarSound = m_Car.GetComponent<CarSound>();
 
 		if(MainCamera)
 			MainCamera.Target = m_Car.transform;
@@ -1150,7 +1141,7 @@ public class CarMain : MonoBehaviour{
         // Overwrites ControlType on every call, replacing the value Start reads from PlayerPrefs.
         ControlType = 4; //fixed
 
-        float fAcceleration = Mathf.Clamp(Input.GetAxis("Horizontal"), -1, 1);
+        float steering = Mathf.Clamp(Input.GetAxis("Horizontal"), -1, 1);
 		float up = Mathf.Clamp(Input.GetAxis("Vertical"), 0, 1);
 		float down = -1*Mathf.Clamp(Input.GetAxis("Vertical"), -1, 0);
 		float handbrake = Mathf.Clamp(Input.GetAxis("Jump"), 0, 1);
@@ -1165,22 +1156,20 @@ public class CarMain : MonoBehaviour{
 		         if(down > 0.5f) DoBrake = true;
 	         }
 	         else {
-	         	motor = 0;
-	         	
 	         	// Leftward/rightward movement              
             	if(MogaConnected == 1) {
 	            	// Any shoulder or d-pad button overrides the stick with full lock. Later
 	            	// checks win, so R1 beats L1.
-	            	fAcceleration = Mathf.Clamp(MogaHorizontal, -1, 1);
-					if(Moga_Input.GetKey(mogaManagerScript.p1ButtonDPadRight)) fAcceleration = 1;
-					if(Moga_Input.GetKey(mogaManagerScript.p1ButtonDPadLeft)) fAcceleration = -1;
+	            	steering = Mathf.Clamp(MogaHorizontal, -1, 1);
+					if(Moga_Input.GetKey(mogaManagerScript.p1ButtonDPadRight)) steering = 1;
+					if(Moga_Input.GetKey(mogaManagerScript.p1ButtonDPadLeft)) steering = -1;
 					
-					if(Moga_Input.GetKey(mogaManagerScript.p1ButtonL2)) fAcceleration = -1;
-					if(Moga_Input.GetKey(mogaManagerScript.p1ButtonR2)) fAcceleration = 1;
-					if(Moga_Input.GetKey(mogaManagerScript.p1ButtonL1)) fAcceleration = -1;
-					if(Moga_Input.GetKey(mogaManagerScript.p1ButtonR1)) fAcceleration = 1;
+					if(Moga_Input.GetKey(mogaManagerScript.p1ButtonL2)) steering = -1;
+					if(Moga_Input.GetKey(mogaManagerScript.p1ButtonR2)) steering = 1;
+					if(Moga_Input.GetKey(mogaManagerScript.p1ButtonL1)) steering = -1;
+					if(Moga_Input.GetKey(mogaManagerScript.p1ButtonR1)) steering = 1;
 				}
-            	else if(SteeringControl == 3) fAcceleration = -Mathf.Clamp(wheelTouchPad.GetComponent<Joystick>().position.x, -1, 1);
+            	else if(SteeringControl == 3) steering = -Mathf.Clamp(wheelTouchPad.GetComponent<Joystick>().position.x, -1, 1);
             	else if(SteeringControl == 2) {
             		float steer = 0;
             		// Tilt steering squares the scaled tilt and keeps its sign. At sensitivity 200
@@ -1188,14 +1177,14 @@ public class CarMain : MonoBehaviour{
             		// from 0.5 up gives full lock.
             		float tilting = SteerTiltSensitivity * 0.01f;
 					steer = Input.acceleration.x * tilting;
-					fAcceleration = (steer*steer * 1f) * Mathf.Sign(steer);
-					fAcceleration = Mathf.Clamp(fAcceleration, -1f, 1f);
+					steering = (steer*steer) * Mathf.Sign(steer);
+					steering = Mathf.Clamp(steering, -1f, 1f);
 				}
-				else if(SteeringControl == 1) fAcceleration = Mathf.Clamp(leftTouchPad.GetComponent<Joystick>().position.x, -1, 1);
+				else if(SteeringControl == 1) steering = Mathf.Clamp(leftTouchPad.GetComponent<Joystick>().position.x, -1, 1);
 				else if(SteeringControl == 0) {
-					if(leftTouchWheelL.GetComponent<Joystick>().IsFingerDown()) fAcceleration = -1;
+					if(leftTouchWheelL.GetComponent<Joystick>().IsFingerDown()) steering = -1;
 					// If both buttons are held, right wins.
-					if(leftTouchWheelR.GetComponent<Joystick>().IsFingerDown()) fAcceleration = 1;
+					if(leftTouchWheelR.GetComponent<Joystick>().IsFingerDown()) steering = 1;
 				}
 				
 				// Forward/backward movement
@@ -1281,7 +1270,7 @@ public class CarMain : MonoBehaviour{
 				up = 0;
 				down = 0;
 				handbrake = 1f;
-				fAcceleration = 0;
+				steering = 0;
 			}
 			
 			// A mission status of 1 or more holds the car and also forces steering to -1, even in
@@ -1290,7 +1279,7 @@ public class CarMain : MonoBehaviour{
 				up = 0;
 				down = 0;
 				handbrake = 1f;
-				fAcceleration = -1f;
+				steering = -1f;
 			}
 			
 			// Determine if the car is currently going forwards or backwards using velocity and facing directions
@@ -1370,8 +1359,6 @@ public class CarMain : MonoBehaviour{
 			} else if(EngineControl == 2) {			
 				if(Car.gearDir == 1) {
 					Car.gearInput = 1;
-					up = 0;
-					down = 0;
 					
 					up = motor;
 					down = 0;
@@ -1426,7 +1413,7 @@ public class CarMain : MonoBehaviour{
 			}
 
             // Apply the inputs
-            Car.steerInput = fAcceleration;
+            Car.steerInput = steering;
             Car.motorInput = Motor;
             Car.brakeInput = Brake;			
 			Car.handbrakeInput = handbrake;
@@ -1436,13 +1423,10 @@ public class CarMain : MonoBehaviour{
 			if(DoBrake != BrakeLights) {
 				BrakeLights = DoBrake;
 				
-				Transform[] ComponentList = (Transform[])Car.GetComponentsInChildren<Transform>();
-				int i = 0;
-				int l = ((Transform[])ComponentList).Length;
-				while(i<l){
+				Transform[] ComponentList = Car.GetComponentsInChildren<Transform>();
+				for(int i = 0; i < ComponentList.Length; i++){
 					// Only children named exactly "LightBack" are switched.
 					if(ComponentList[i].name == "LightBack") ComponentList[i].renderer.enabled = DoBrake;
-					i++;
 				}
 			}
 			
@@ -1459,10 +1443,10 @@ public class CarMain : MonoBehaviour{
 	void GUIBoxedText (Rect pos, string text, GUIStyle textStyle, Color textColor) {
 		GUI.Box(pos, "");        	
 		// The style is shared, so its text color is put back after the label.
-		Color tg1 = textStyle.normal.textColor;
+		Color savedColor = textStyle.normal.textColor;
 		textStyle.normal.textColor = textColor;
 		GUI.Label(pos, text, textStyle);
-		textStyle.normal.textColor = tg1;   
+		textStyle.normal.textColor = savedColor;   
     }
 	
 	public virtual void  OnTriggerEnter ( Collider other  ){         
