@@ -82,7 +82,7 @@ public class CopCar : MonoBehaviour {
 	public static float NearestEnemyAngle=1;
 	public static float NearestEnemyDistance=2;
 	
-	Vector3 oldvector;
+	Vector3 smoothedTargetForward;
 	
 	public int TrackDirection=0;
 	public float TrackAzimuth=0f;
@@ -120,15 +120,15 @@ public class CopCar : MonoBehaviour {
 		WantedLevel=WL;
 	}
 	
-	bool LastFirePress=false;
-	GameObject fireTouchPad;
+	bool LastSirenePress=false;
+	GameObject sireneTouchPad;
 
 	IEnumerator FindSireneButton()
 	{
 	  Debug.Log("WaitFindSireneButton");
 	  yield return new WaitForSeconds(0.1f);
  
-	  fireTouchPad=GameObject.Find("_SireneButton");
+	  sireneTouchPad=GameObject.Find("_SireneButton");
     }
 
 
@@ -185,10 +185,10 @@ public class CopCar : MonoBehaviour {
             // The player car returns here, so its centre of mass is never changed, unlike AI cars.
             VehicleIndex=-1;
 
-            fireTouchPad=GameObject.Find("_SireneButton");
-		    if (fireTouchPad==null)
+            sireneTouchPad=GameObject.Find("_SireneButton");
+		    if (sireneTouchPad==null)
 		    {
-                if (fireTouchPad == null) Debug.Log("SireneSound: Cannot find sirene button 1st time!");
+                Debug.Log("SireneSound: Cannot find sirene button 1st time!");
                 // The button may be created later, so a second lookup runs 0.1 s later.
                 StartCoroutine(FindSireneButton());
 		    }
@@ -220,7 +220,6 @@ public class CopCar : MonoBehaviour {
 		// so it must reflect the last call that improved mindist. Only X and Z are computed; Y is
 		// copied from pt.
 		closest.y = pt.y;
-       int oks=0;
        float dx = p2.x - p1.x;
        float dz = p2.z - p1.z;
 
@@ -230,7 +229,6 @@ public class CopCar : MonoBehaviour {
             closest = p1;
             dx = pt.x - p1.x;
             dz = pt.z - p1.z;
-            oks=0;
             return (Mathf.Sqrt(dx * dx + dz * dz));
         }
 
@@ -246,7 +244,6 @@ public class CopCar : MonoBehaviour {
             closest.z = p1.z;
             dx = pt.x - p1.x;
             dz = pt.z - p1.z;
-            oks=0;
         }
         else if (t > 1)
         {//cp2
@@ -254,7 +251,6 @@ public class CopCar : MonoBehaviour {
             closest.z = p2.z;
             dx = pt.x - p2.x;
             dz = pt.z - p2.z;
-            oks=0;
         }
         else
         {
@@ -262,7 +258,6 @@ public class CopCar : MonoBehaviour {
             closest.z = p1.z + (t*dz);
             dx = pt.x - closest.x;
             dz = pt.z - closest.z;
-            oks=1;
         }
 
         return (Mathf.Sqrt(dx * dx + dz * dz));
@@ -311,9 +306,7 @@ public class CopCar : MonoBehaviour {
 	public static float SignedDotProduct( Vector3 vectorA,  Vector3 vectorB,  Vector3 normal ) 
   {
 	Vector3 perpVector = Vector3.Cross( normal ,vectorA );
-	float dot = Vector3.Dot( perpVector ,vectorB );
-
-	return ( dot ) ;
+	return Vector3.Dot( perpVector ,vectorB );
   }
 
 
@@ -411,14 +404,14 @@ public class CopCar : MonoBehaviour {
 		{
 
 			// PlayerPosition
-			bool Fire=false;
+			bool SirenePress=false;
 			
-			if (fireTouchPad!=null)
-				Fire = fireTouchPad.GetComponent<Joystick>().IsFingerDown();
+			if (sireneTouchPad!=null)
+				SirenePress = sireneTouchPad.GetComponent<Joystick>().IsFingerDown();
 			
 
 			// The touch button toggles only on the frame the finger goes down, not while held.
-			if (Input.GetKeyDown(KeyCode.H)  ||  (fireTouchPad!=null  &&  LastFirePress==false  &&  Fire==true))		
+			if (Input.GetKeyDown(KeyCode.H)  ||  (sireneTouchPad!=null  &&  LastSirenePress==false  &&  SirenePress==true))		
 			{	
 
 				
@@ -443,7 +436,7 @@ public class CopCar : MonoBehaviour {
 
 			}       
 			
-			LastFirePress=Fire;
+			LastSirenePress=SirenePress;
 			
 			if (WantedLevel>0)
 			{
@@ -535,7 +528,7 @@ public class CopCar : MonoBehaviour {
 							NearestEnemyAngle=Mathf.Atan2(
 								Cars[k].transform.position.z-transform.position.z,
 								Cars[k].transform.position.x-transform.position.x
-							) * 180 / 3.1415927f + MissionControl.MainCameraObjectEulerY-90.0f;
+							) * 180 / Mathf.PI + MissionControl.MainCameraObjectEulerY-90.0f;
 						}
 					}
 			}
@@ -590,14 +583,7 @@ public class CopCar : MonoBehaviour {
                             float Angle = Mathf.Atan2(FromZ, FromX);
                             float tAngle = -Angle * 180.0f / 3.14159f - 90.0f;
 
-
-
-                            Vector3 temp = new Vector3(0.0f, tAngle, 0.0f);
-
-
-
-                            Quaternion qvec2 = Quaternion.Euler(temp);
-                            transform.rotation = qvec2;
+                            transform.rotation = Quaternion.Euler(0.0f, tAngle, 0.0f);
 
                             rigidbody.angularVelocity = new Vector3(0.0f, 0.0f, 0.0f);
                             rigidbody.velocity = new Vector3(0.0f, 0.0f, 0.0f);
@@ -656,7 +642,7 @@ public class CopCar : MonoBehaviour {
 		
         // The segment search uses a point ahead of the car that grows with speed. At speed 20 it
         // is 0.4*20+5 = 13 units ahead, so the car steers toward road it is about to reach.
-        Vector3 RaycastPositionDebug = transform.position + (((VehicleSpeed*0.4f + 5.0f))*transform.forward);
+        Vector3 LookAheadPosition = transform.position + (((VehicleSpeed*0.4f + 5.0f))*transform.forward);
 
         int SegIndex = -1;
         float mindist = 100000f;
@@ -664,7 +650,7 @@ public class CopCar : MonoBehaviour {
         {
             
             // Distance to midpoint in the track
-            float dist = Vector3.Distance(RaycastPositionDebug, WorldRoadManager.SortedCenterFrom[j]);
+            float dist = Vector3.Distance(LookAheadPosition, WorldRoadManager.SortedCenterFrom[j]);
             
             // Since the RoadManager does not really create precise segments, then it is hard to find the closest
             // vector between current car posirition and the next segment posirion. So we make a vector from 
@@ -674,7 +660,7 @@ public class CopCar : MonoBehaviour {
             
             if (dist<40.0f)
             {
-	            float dist2 = FindDistanceToSegment(RaycastPositionDebug,WorldRoadManager.SortedCenterFrom[j],WorldRoadManager.SortedCenterTo[j]);
+	            float dist2 = FindDistanceToSegment(LookAheadPosition,WorldRoadManager.SortedCenterFrom[j],WorldRoadManager.SortedCenterTo[j]);
 	            if (dist2 < mindist)
 	            {
 		            SegIndex = j;
@@ -683,8 +669,7 @@ public class CopCar : MonoBehaviour {
 
 		            Vector3 TrackDir = new Vector3(WorldRoadManager.SortedCenterTo[j].x-WorldRoadManager.SortedCenterFrom[j].x,0.0f,WorldRoadManager.SortedCenterTo[j].z-WorldRoadManager.SortedCenterFrom[j].z);
 		            TrackAzimuth = Mathf.Atan2(TrackDir.z,TrackDir.x);
-		            float PositionOfRoadSegment = -10.0f + 4.0f*VehicleIndex;
-		            PositionOfRoadSegment = 0.0f;
+		            float PositionOfRoadSegment = 0.0f;
 		            if (WantedLevel>0)
 		            {
 		            	// In a chase, cars spread across lanes around the player's lateral offset,
@@ -704,22 +689,22 @@ public class CopCar : MonoBehaviour {
 		            
 		            float PositionOfRoadSegmentInFront = 10.0f;
 
-                    Vector3 OffsetTrackInFront = new Vector3(Mathf.Cos(TrackAzimuth + 0.0f) * -PositionOfRoadSegmentInFront, 0.0f, Mathf.Sin(TrackAzimuth + 0.0f) * -PositionOfRoadSegmentInFront);
+                    Vector3 OffsetTrackInFront = new Vector3(Mathf.Cos(TrackAzimuth) * -PositionOfRoadSegmentInFront, 0.0f, Mathf.Sin(TrackAzimuth) * -PositionOfRoadSegmentInFront);
                     if (j<PlayerTrackPointIndex  &&  WantedLevel>0)
                     {
-                     OffsetTrackInFront = new Vector3(Mathf.Cos(TrackAzimuth + 0.0f) * PositionOfRoadSegmentInFront,0.0f,Mathf.Sin(TrackAzimuth + 0.0f) * PositionOfRoadSegmentInFront);
+                     OffsetTrackInFront = new Vector3(Mathf.Cos(TrackAzimuth) * PositionOfRoadSegmentInFront,0.0f,Mathf.Sin(TrackAzimuth) * PositionOfRoadSegmentInFront);
                 	}
                 	
                 	
                 	if (WantedLevel<0)
                 	{
-                	OffsetTrackInFront = new Vector3(Mathf.Cos(TrackAzimuth + 0.0f) * PositionOfRoadSegmentInFront,0.0f,Mathf.Sin(TrackAzimuth + 0.0f) * PositionOfRoadSegmentInFront);
+                	OffsetTrackInFront = new Vector3(Mathf.Cos(TrackAzimuth) * PositionOfRoadSegmentInFront,0.0f,Mathf.Sin(TrackAzimuth) * PositionOfRoadSegmentInFront);
     				}
 
 		            AnchorPos = closest + OffsetTrack;
 		            
 		            TrackVector = WorldRoadManager.SortedCenterFrom[j] - WorldRoadManager.SortedCenterTo[j];
-		            Direction = Mathf.Sign(  (WorldRoadManager.SortedCenterTo[j].x-WorldRoadManager.SortedCenterFrom[j].x)*(RaycastPositionDebug.z-WorldRoadManager.SortedCenterFrom[j].z) - (WorldRoadManager.SortedCenterTo[j].z-WorldRoadManager.SortedCenterFrom[j].z)*(RaycastPositionDebug.x-WorldRoadManager.SortedCenterFrom[j].x) );
+		            Direction = Mathf.Sign(  (WorldRoadManager.SortedCenterTo[j].x-WorldRoadManager.SortedCenterFrom[j].x)*(LookAheadPosition.z-WorldRoadManager.SortedCenterFrom[j].z) - (WorldRoadManager.SortedCenterTo[j].z-WorldRoadManager.SortedCenterFrom[j].z)*(LookAheadPosition.x-WorldRoadManager.SortedCenterFrom[j].x) );
 	            }
             }
         }
@@ -728,8 +713,8 @@ public class CopCar : MonoBehaviour {
 
         // The curve check looks 5 segments past the matched one, clamped to the list. With
         // SegIndex -1 it uses index 4.
-        int P2 = 5;
-        int j2 = SegIndex+P2;
+        int SegmentsAhead = 5;
+        int j2 = SegIndex+SegmentsAhead;
         if (j2 >= WorldRoadManager.SortedCenterFrom.Count)
         {
             j2 = WorldRoadManager.SortedCenterFrom.Count-1;
@@ -871,7 +856,7 @@ public class CopCar : MonoBehaviour {
 				
 			}
 		
-			Vector3 TargetVector = new Vector3( NextPos.x-CurrPos.x,NextPos.y-CurrPos.y,NextPos.z-CurrPos.z  );
+			Vector3 TargetVector = NextPos-CurrPos;
 			
 			
 			Dist = Vector3.Distance(NextPos,CurrPos);
@@ -958,7 +943,6 @@ public class CopCar : MonoBehaviour {
 				FR.motorTorque=0.0f;
 			}
 			
-			sAngle=transform.position.x/10.0f;
 			sAngle=0.0f;
 			
 			if (transform.position.x<-3.0f)
@@ -1026,23 +1010,23 @@ public class CopCar : MonoBehaviour {
 			// This low-pass filters the target's forward vector at about 4 per second. The aim
 			// point swings smoothly when the target turns sharply.
 			float Prediction = Time.smoothDeltaTime*4.0f;
-			oldvector.x += (Prediction*(targetVehicle.transform.forward.x-oldvector.x));
-			oldvector.y += (Prediction*(targetVehicle.transform.forward.y-oldvector.y));
-			oldvector.z += (Prediction*(targetVehicle.transform.forward.z-oldvector.z));
+			smoothedTargetForward.x += (Prediction*(targetVehicle.transform.forward.x-smoothedTargetForward.x));
+			smoothedTargetForward.y += (Prediction*(targetVehicle.transform.forward.y-smoothedTargetForward.y));
+			smoothedTargetForward.z += (Prediction*(targetVehicle.transform.forward.z-smoothedTargetForward.z));
 			
 			// Lead distance is half the target speed but never more than the current gap. Example:
 			// speed 30 and gap 10 give 10.
-			float lt = TargetSpeed*0.5f;
-			if (lt>TargetDistance)
-				lt=TargetDistance;
+			float LeadDistance = TargetSpeed*0.5f;
+			if (LeadDistance>TargetDistance)
+				LeadDistance=TargetDistance;
 			
-			NextPos = targetVehicle.transform.position + oldvector*lt;
+			NextPos = targetVehicle.transform.position + smoothedTargetForward*LeadDistance;
 			
 			
 			Debug.DrawLine( targetVehicle.transform.position, NextPos,Color.green);	
 			Debug.DrawLine(CurrPos,NextPos,Color.white);
 			
-			Vector3 TargetVector = new Vector3( NextPos.x-CurrPos.x,NextPos.y-CurrPos.y,NextPos.z-CurrPos.z  );
+			Vector3 TargetVector = NextPos-CurrPos;
 			
 			Dist = Vector3.Distance(NextPos,CurrPos);
 
@@ -1055,7 +1039,7 @@ public class CopCar : MonoBehaviour {
 			Dvector=1.0f;
 			
 			Debug.DrawLine(transform.position,(transform.position+transform.right),Color.blue);
-			Debug.DrawLine(transform.position,(transform.position+2.0f*transform.forward),Color.blue);;
+			Debug.DrawLine(transform.position,(transform.position+2.0f*transform.forward),Color.blue);
 			
 			Vector3 crossVec2 = Vector3.Cross(TargetVector,transform.forward);
 			if (crossVec2.y>0.0f)
@@ -1223,9 +1207,7 @@ public class CopCar : MonoBehaviour {
 		// Mustbrake 3 - Going too fast when curving
 		if (MustBrake==3  &  VehicleSpeed>10.0f)
 		{
-			float mod = Damping*0.4f;
-			
-			mod = 500.0f;
+			float mod = 500.0f;
 			
 			FL.motorTorque=0.0f;
 			FR.motorTorque=0.0f;
@@ -1381,10 +1363,10 @@ public class CopCar : MonoBehaviour {
 			BaseFriction=275.0f;
 		
 		
-		WheelCollider FLa = (WheelCollider)FL.GetComponent("WheelCollider");
-		WheelCollider FRa = (WheelCollider)FR.GetComponent("WheelCollider");
-		WheelCollider RLa = (WheelCollider)RL.GetComponent("WheelCollider");
-		WheelCollider RRa = (WheelCollider)RR.GetComponent("WheelCollider");
+		WheelCollider FLa = FL.GetComponent<WheelCollider>();
+		WheelCollider FRa = FR.GetComponent<WheelCollider>();
+		WheelCollider RLa = RL.GetComponent<WheelCollider>();
+		WheelCollider RRa = RR.GetComponent<WheelCollider>();
 		
 		
 		WheelFrictionCurve tmpF = FLa.sidewaysFriction;
@@ -1641,7 +1623,7 @@ public class CopCar : MonoBehaviour {
 				}
 
 				
-				Vector3 OG = transform.position;
+				Vector3 OldPosition = transform.position;
 
 				if (ExitCond==1  &&  track>=0  &&  track<WorldRoadManager.SortedCenterFrom.Count)
 				{
@@ -1684,10 +1666,7 @@ public class CopCar : MonoBehaviour {
 					
 					float t2Angle = -Angle*180.0f/3.14159f + AngleMod;
 					
-					Vector3 temp = new Vector3(0.0f,t2Angle,0.0f);
-					
-					Quaternion qvec2 = Quaternion.Euler(temp);
-					transform.rotation = qvec2;
+					transform.rotation = Quaternion.Euler(0.0f,t2Angle,0.0f);
 						
 					rigidbody.angularVelocity = new Vector3(0.0f,0.0f,0.0f);
 					rigidbody.velocity = new Vector3(0.0f,0.0f,0.0f);
@@ -1696,7 +1675,7 @@ public class CopCar : MonoBehaviour {
 				{
 					// With no valid spot the car is only lifted 3 units, for example to free it
 					// when upside down.
-					transform.position = OG+new Vector3(0.0f,3.0f,0.0f);
+					transform.position = OldPosition+new Vector3(0.0f,3.0f,0.0f);
 				}	
 			}
 		}
