@@ -7,11 +7,11 @@ public class BrakeLights : MonoBehaviour
 
 	public virtual void Start()
 	{
-		Debug.Log((object)"----------Setup Lights------------------");
+		Debug.Log("----------Setup Lights------------------");
 		// Includes this object's own Transform; children on inactive objects are skipped by this
 		// overload.
 		Transform[] children = GetComponentsInChildren(typeof(Transform)) as Transform[];
-		Debug.Log((object)"----------child.name------------------");
+		Debug.Log("----------child.name------------------");
 	}
 
 	public virtual void Update()

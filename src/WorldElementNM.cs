@@ -82,7 +82,6 @@ public class MaterialBufferx
 
 			if (MaterialIndex==30)
 			{
-				SimpleShader = Shader.Find("Mobile/Particles/Fensania Alpha Fence");
 				SimpleShader = Shader.Find("Mobile/Particles/FensaniaFixWood");
 				Mat.shader=SimpleShader;
 			}
@@ -339,7 +338,6 @@ public class MaterialBuffery
 
 			if (MaterialIndex==30)
 			{
-				SimpleShader = Shader.Find("Mobile/Particles/Fensania Alpha Fence");
 				SimpleShader = Shader.Find("Mobile/Particles/FensaniaFixWood");
 				Mat.shader=SimpleShader;
 			}
@@ -719,16 +717,16 @@ public class PolySimple
 				// -19000 sits above the -20000 miss value, so depth only passes the check below
 				// when depth0 hit the triangle.
 				depth=-19000f;
-				rayorg.x=(float)xx*terr.terrainData.heightmapScale.x;
-				rayorg.z=(float)zz*terr.terrainData.heightmapScale.z;			
+				rayorg.x=xx*terr.terrainData.heightmapScale.x;
+				rayorg.z=zz*terr.terrainData.heightmapScale.z;			
 				depth0=TriangleRayIntersection(r0,r1,r2,rayorg,ray);
 
-				rayorg.x=(float)xx*terr.terrainData.heightmapScale.x-0.1f;
-				rayorg.z=(float)zz*terr.terrainData.heightmapScale.z-0.1f;			
+				rayorg.x=xx*terr.terrainData.heightmapScale.x-0.1f;
+				rayorg.z=zz*terr.terrainData.heightmapScale.z-0.1f;			
 				depth1=TriangleRayIntersection(r0,r1,r2,rayorg,ray);
 
-				rayorg.x=(float)xx*terr.terrainData.heightmapScale.x+0.1f;
-				rayorg.z=(float)zz*terr.terrainData.heightmapScale.z+0.1f;			
+				rayorg.x=xx*terr.terrainData.heightmapScale.x+0.1f;
+				rayorg.z=zz*terr.terrainData.heightmapScale.z+0.1f;			
 				depth2=TriangleRayIntersection(r0,r1,r2,rayorg,ray);
 				
 				if (depth0>-10000)

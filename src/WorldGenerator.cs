@@ -51,8 +51,8 @@ public class WorldGenerator : MonoBehaviour
 	public static string LastCellType = "";
 
 	/// <summary>
-	/// Indexed [x, z]; UpdateScene bounds-checks against a literal 100, so these sizes, SizeX and
-	/// SizeY must stay in step.
+	/// Indexed [x, z]; these sizes must stay in step with SizeX and SizeY, which UpdateScene
+	/// bounds-checks against.
 	/// </summary>
 	public int[,] Cells = new int[100,100];													// initialize empty grid
 	/// <summary>
@@ -114,9 +114,10 @@ public class WorldGenerator : MonoBehaviour
 	/// </summary>
 	void CreateMaterials()																		// Create Materials
 	{
-		// Buffers built with WrappingMode 1 get world-space planar UVs in ProcessTile; 0 keeps the
-		// UVs stored in the cell file.
-		int WrappingMode = 1;
+		// Each buffer takes its material id, MakeCollider, WrappingMode and resource. Buffers built
+		// with WrappingMode 1 get world-space planar UVs in ProcessTile; 0 keeps the UVs stored in
+		// the cell file.
+		int MakeCollider = 1;
 
 		MaterialBuffers.Clear();
 	
@@ -131,7 +132,7 @@ public class WorldGenerator : MonoBehaviour
 		MaterialBuffers.Add(new MaterialBuffery(8,  1, 0, "Materials/1008) Building"));											// 8
 		MaterialBuffers.Add(new MaterialBuffery(9,  1, 0, "Materials/1009) Building"));											// 9
 		MaterialBuffers.Add(new MaterialBuffery(10, 1, 0, "Materials/1010) Building"));											// 10
-		MaterialBuffers.Add(new MaterialBuffery(11, WrappingMode, 0, "Materials/1011) RoadTrack"));													// 11
+		MaterialBuffers.Add(new MaterialBuffery(11, MakeCollider, 0, "Materials/1011) RoadTrack"));													// 11
 		MaterialBuffers.Add(new MaterialBuffery(12, 1, 0, "Materials/1012) Signs"));											// 12
 		MaterialBuffers.Add(new MaterialBuffery(13, 1, 0, "Materials/1013) Corn"));												// 13
 		MaterialBuffers.Add(new MaterialBuffery(14, 1, 0, "Materials/1014) Road"));												// 14
@@ -221,7 +222,7 @@ public class WorldGenerator : MonoBehaviour
 		MaterialBuffers.Add(new MaterialBuffery(98, 1, 0, "Materials/1098) SkyscapersG"));										// 98
 		MaterialBuffers.Add(new MaterialBuffery(99, 1, 0, "Materials/1099) SkyscapersH"));										// 99
 		MaterialBuffers.Add(new MaterialBuffery(100,1, 0, "Materials/1100) WhiteHouse"));										// 100
-		MaterialBuffers.Add(new MaterialBuffery(101,WrappingMode, 0, "Materials/1101) RoadElement1"));												// 101
+		MaterialBuffers.Add(new MaterialBuffery(101,MakeCollider, 0, "Materials/1101) RoadElement1"));												// 101
 		MaterialBuffers.Add(new MaterialBuffery(102,1, 0, "Materials/1102) GasStation"));										// 102
 		MaterialBuffers.Add(new MaterialBuffery(103,1, 0, "Materials/1091) Stripes1"));											// 103
 		MaterialBuffers.Add(new MaterialBuffery(104,1, 0, "Materials/1104) FireStation"));										// 104
@@ -550,8 +551,6 @@ public class WorldGenerator : MonoBehaviour
 	void UpdateScene()
 	{
 		int UpdateArguments = 0;
-		DateTime xStart = new DateTime();
-		xStart = DateTime.Now;
 		
 		// Now we take all cells around camera within DistanceToDraw
 		// then we construct 3D models; and check if all 3D models are already exist
@@ -567,12 +566,12 @@ public class WorldGenerator : MonoBehaviour
 			for(int Y = CamGY - DistanceToDraw; Y <= CamGY + DistanceToDraw; Y++)
 			{
 				// Cells off the grid are skipped; a camera outside the grid builds nothing there.
-				if((X >= 0) && (Y >=0) && (X < 100) && (Y < 100))
+				if((X >= 0) && (Y >=0) && (X < SizeX) && (Y < SizeY))
 				{
 
-					float dist = Vector3.Distance(new Vector3((float)CamGX, 0.0f, (float)CamGY), new Vector3((float)X, 0.0f, (float)Y));
+					float dist = Vector3.Distance(new Vector3(CamGX, 0.0f, CamGY), new Vector3(X, 0.0f, Y));
 					
-					if(dist <= (float)DistanceToDraw)
+					if(dist <= DistanceToDraw)
 					{
 						if(Status[X,Y] == 0)
 						{
@@ -596,7 +595,7 @@ public class WorldGenerator : MonoBehaviour
 
 		for(int i = 0; i < ObjectsList.Count; i++)										// now check what objects are exceed visibility range
 		{
-			float dist = Vector3.Distance(new Vector3((float)CamGX, 0.0f, (float)CamGY), new Vector3((float)ObjectsList[i].x, 0.0f, (float)ObjectsList[i].z));
+			float dist = Vector3.Distance(new Vector3(CamGX, 0.0f, CamGY), new Vector3(ObjectsList[i].x, 0.0f, ObjectsList[i].z));
 			
 			// Unload radius is one cell larger than the load radius, so a camera sitting on a
 			// boundary does not rebuild and drop the same cell every frame.
@@ -625,10 +624,6 @@ public class WorldGenerator : MonoBehaviour
 				MaterialBuffers[i].Apply();
 			}
 		}
-
-		DateTime StopTime = DateTime.Now;
-		TimeSpan Duration = StopTime - xStart;
-
 	}
 
 	void Update()

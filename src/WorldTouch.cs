@@ -11,8 +11,7 @@ public class WorldTouch : MonoBehaviour
 
     static bool GetBool(string name)
      {
-         int temp = PlayerPrefs.GetInt(name);
-         if (temp == 1) return true;
+         if (PlayerPrefs.GetInt(name) == 1) return true;
          
          return false;
      }
@@ -38,11 +37,11 @@ public class WorldTouch : MonoBehaviour
 		{
 			// Detaches before the fail check, so the box drops even in free mode.
 			transform.parent = null;
-			GameObject Scene = GameObject.Find("_Main");
-			if(!FreeMode && FailLevelOnTouch && Scene != null)
+			GameObject MissionObject = GameObject.Find("_Main");
+			if(!FreeMode && FailLevelOnTouch && MissionObject != null)
 			{
-				MissionControl MC = Scene.GetComponent<MissionControl>();
-				MC.FailLevel("Box hit the ground!");
+				MissionControl Mission = MissionObject.GetComponent<MissionControl>();
+				Mission.FailLevel("Box hit the ground!");
 			}
 		}
 	}
