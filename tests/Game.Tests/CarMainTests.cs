@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1-11: the level controller CarMain, then the rules they rest on.
+// The level controller CarMain, then the rules its jobs rest on.
 public class CarMainTests : Played
 {
 	static Transform[] BackLights() { return Play.Car.GetComponentsInChildren<Transform>().Where(t => t.name == "LightBack").ToArray(); }

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 12-16: the player and police cars of CopCar, then the rules they rest on.
+// The player and police cars of CopCar, then the rules their jobs rest on.
 public class CopCarTests : Played
 {
 	static CopCar Player { get { return Play.Car.GetComponent<CopCar>(); } }

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 17-21: world streaming, its buffers and geometry, and the carried box.
+// World streaming, its buffers and geometry, and the carried box.
 public class WorldTests : Played
 {
 	static WorldGenerator World { get { return Play.Find<WorldGenerator>("_Scene"); } }
